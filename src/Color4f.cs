@@ -194,6 +194,31 @@ namespace BraleLor
 			get {return SysColor.GetBrightness();}
 		}
 
+		/// <summary>
+		/// Creates a color from hue, saturation and brightness, all FROM 0 TO 1, the scale of the
+		/// Hue, Saturation and Brightness properties. A hue of 1 wraps round to 0 (red).
+		/// </summary>
+		public static Color4f FromHSB(float Hue,float Saturation,float Brightness)
+		{
+			// The hue circle has six sectors; in each one channel is at full brightness, one at the
+			// minimum and one ramps between them.
+			float h = (Hue - (float)Math.Floor(Hue)) * 6.0f;
+			int sector = (int)h % 6;
+			float f = h - (int)h;
+			float p = Brightness * (1.0f - Saturation);
+			float q = Brightness * (1.0f - Saturation * f);
+			float t = Brightness * (1.0f - Saturation * (1.0f - f));
+			switch(sector)
+			{
+				case 0: return new Color4f(Brightness,t,p);
+				case 1: return new Color4f(q,Brightness,p);
+				case 2: return new Color4f(p,Brightness,t);
+				case 3: return new Color4f(p,q,Brightness);
+				case 4: return new Color4f(t,p,Brightness);
+				default: return new Color4f(Brightness,p,q);
+			}
+		}
+
 		[XmlIgnore()]
 		[Category("General")]
 		[Description("Color")]

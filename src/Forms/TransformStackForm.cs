@@ -40,6 +40,27 @@ namespace BraleLor.Forms
         private System.Windows.Forms.MenuItem menuItemShearYZ;
 		private System.Drawing.Point contextMenuPt = new Point(0, 64);
 
+		/// <summary>
+		/// Creates the dialog for the given stack, which it edits in place.
+		/// </summary>
+		public TransformStackForm(TransformStack TransformStack)
+		{
+			InitializeComponent();
+			m_transformStack = TransformStack;
+			RefreshListBox();
+		}
+
+		/// <summary>
+		/// Mono's auto-scaling scales the property grid's inner view a second time, past the grid's
+		/// right edge, which hides its "..." and drop-down buttons; a resize lays the view out again.
+		/// </summary>
+		protected override void OnLoad(EventArgs e)
+		{
+			base.OnLoad(e);
+			this.m_propertyGrid.Width += 1;
+			this.m_propertyGrid.Width -= 1;
+		}
+
 		protected override void Dispose( bool disposing )
 		{
 			if( disposing )
@@ -320,6 +341,10 @@ namespace BraleLor.Forms
 
         private void OnAddTransform(object sender, System.EventArgs e)
         {
+            // With row 0 selected, inserting the new transform above it keeps index 0 selected
+            // under Mono, so the handler's SelectedIndex = 0 would not count as a change and the
+            // grid would keep the old transform. Clearing the selection first makes it one.
+            this.listbox.SelectedIndex = -1;
             // Shows the menu below the Add button at the point set in contextMenuPt.
             this.contextMenuTransforms.Show(this.buttonAdd, contextMenuPt);
         }

@@ -1,6 +1,5 @@
 using System;
 using BraleLor;
-using BraleLor.Maths;
 using BraleLor.Transforms;
 using BraleLor.Raytracer;
 

@@ -1,6 +1,5 @@
 using System;
 using BraleLor.Transforms;
-using BraleLor.Maths;
 using BraleLor.Raytracer;
 using System.ComponentModel;
 namespace BraleLor.Primitives
@@ -142,9 +141,9 @@ namespace BraleLor.Primitives
             m_tTransformStack.Add(s);
             m_tTransformStack.Push(t);
             m_tTransformStack.CalculateComposite();
-            // The world bounds come from the transformed stack. The start corner here is (0,0,0)
-            // with the size as the far corner.
-            m_boundingBox = new BoundingBox(new Vector3f(0, 0, 0), new Vector3f(m_width, m_height, m_depth));
+            // The world bounds come from the transformed stack, which already scales the object
+            // space unit cube to the box's size.
+            m_boundingBox = new BoundingBox(new Vector3f(0, 0, 0), new Vector3f(1, 1, 1));
             m_boundingBox.Transform(m_tTransformStack);
             m_tPoint = new Vector3f();
         }
@@ -307,8 +306,8 @@ namespace BraleLor.Primitives
                     }
                 }
             }
-            // This is the parameter in object space. The scale transform changes ray lengths, so
-            // it matches world distance only if RayToObjectSpace keeps the parameterisation.
+            // This is the parameter in object space. RayToObjectSpace keeps the parameterisation,
+            // so it is also the distance along the world ray, though the scale changes lengths.
             return tNear;
         }
 

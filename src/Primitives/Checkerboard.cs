@@ -1,5 +1,4 @@
 using System;
-using BraleLor.Maths;
 using BraleLor.Raytracer;
 using System.ComponentModel;
 
@@ -91,11 +90,10 @@ namespace BraleLor.Primitives
         {
             // This uses the user's stack directly, not the translated pre-render stack.
             m_transformStack.PointToObjectSpace(Point, m_tPoint);
-            // Casting truncates toward zero, so cells from -1 to 1 fall in the same index. The +1
-            // shifts indices so that cells either side of zero differ. For example, x 0.5 gives 1
-            // and x -1.5 gives 0.
-            int x = (int)(m_tPoint.X / m_tileSize) + 1;
-            int z = (int)(m_tPoint.Z / m_tileSize) + 1;
+            // Floor gives every tile its own index, also either side of zero. For example, x 0.5
+            // gives 1 and x -0.5 gives 0.
+            int x = (int)Math.Floor(m_tPoint.X / m_tileSize) + 1;
+            int z = (int)Math.Floor(m_tPoint.Z / m_tileSize) + 1;
             // Abs keeps the parity test valid, because in C# the % of a negative number is
             // negative.
             if (x < 0)
@@ -131,6 +129,8 @@ namespace BraleLor.Primitives
             {
                 throw new BadlyFormedObjectException(m_name, "A checkerboard must have a tile material");
             }
+            // GetMaterialAtPoint maps points through the user's own stack.
+            m_transformStack.CalculateComposite();
             m_tPoint = new Vector3f();
         }
     }

@@ -1,6 +1,5 @@
 using System;
 using BraleLor.Editors;
-using ExtendedPropertyGrid;
 using BraleLor.Transforms;
 using BraleLor.Raytracer;
 
@@ -294,8 +293,9 @@ namespace BraleLor.Primitives
             // calc angle between this and the z axis
             float angle = m_axis.Z;
             Vector3f rotAxis;
-            // Rounding can push Z just past ±1, where Acos would return NaN, so it is clamped.
-            if (Math.Abs(angle) > 1)
+            // Along ±Z the axis (-Y, X, 0) would be zero, so X is used instead; rounding can also
+            // push Z just past ±1, where Acos would return NaN, so it is clamped.
+            if (Math.Abs(angle) >= 1)
             {
                 rotAxis = new Vector3f(1, 0, 0);
                 angle = (angle < 0) ? -1 : 1;
@@ -504,7 +504,7 @@ namespace BraleLor.Primitives
                 // if x^2 + y^2 lies within the cap's disk, the cap was hit.
                 // if distance is closer than previous base cap hit or there was no
                 // base cap hit, we know top_cap_hit is the new closest cap contact
-                if (x * x + y * y <= (m_isCylinder ? 1 : m_dist) && cdx > Tracer.Epsilon)
+                if (x * x + y * y <= (m_isCylinder ? 1 : m_dist * m_dist) && cdx > Tracer.Epsilon)
                 {
                     float i = cdx / magnitude;
                     if((i >= 0 && i < tCap) || tCap < 0)

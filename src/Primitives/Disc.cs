@@ -1,7 +1,6 @@
 using System;
 using BraleLor.Raytracer;
 using BraleLor.Transforms;
-using ExtendedPropertyGrid;
 
 namespace BraleLor.Primitives
 {

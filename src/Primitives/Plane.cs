@@ -1,7 +1,6 @@
 using System;
 using BraleLor.Raytracer;
 using BraleLor.Transforms;
-using BraleLor.Maths;
 using System.ComponentModel;
 namespace BraleLor.Primitives
 {

@@ -1,6 +1,5 @@
 using System;
 using BraleLor.Transforms;
-using ExtendedPropertyGrid;
 using BraleLor.Raytracer;
 
 namespace BraleLor.Primitives
@@ -160,8 +159,6 @@ namespace BraleLor.Primitives
 
             m_tPoint = new Vector3f();
 
-            m_distance = 0;
-
             // Seeded from vertex 0, so the else-if below cannot miss a maximum: a value cannot be
             // both below the minimum and above the maximum.
             float xMin = m_vertices[0].X;
@@ -258,8 +255,8 @@ namespace BraleLor.Primitives
             if (m_doubleSided)
             {
                 m_transformStack.PointToObjectSpace(Point, m_tPoint);
-                // The side is judged by the sign of the point's dot product with the world normal.
-                if (Vector3f.Dot(m_tPoint, m_tNormal) < 0)
+                // The side is judged against the polygon's own plane n·p = d, in object space.
+                if (Vector3f.Dot(m_tPoint, m_normal) - m_distance < 0)
                     return -m_tNormal;
             }
             return m_tNormal;

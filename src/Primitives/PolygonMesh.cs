@@ -1,7 +1,6 @@
 using System;
 using BraleLor.Editors;
 using BraleLor.Transforms;
-using ExtendedPropertyGrid;
 using BraleLor.Raytracer;
 using System.IO;
 
@@ -171,6 +170,7 @@ namespace BraleLor.Primitives
 
                 // The filename is recorded only after a complete parse.
                 m_originalFilename = filename;
+                m_loaded = true;
 
                 return true;
             }
@@ -229,6 +229,9 @@ namespace BraleLor.Primitives
 
             if (!m_loaded)
                 LoadFromFile(m_originalFilename);
+
+            // DistanceToHit and NormalAtPoint map through the mesh's own stack.
+            m_transformStack.CalculateComposite();
 
             // Each polygon prepares its own box, normal and transforms from its own stack.
             foreach (Polygon poly in m_polygons)

@@ -1,6 +1,5 @@
 using System;
 using BraleLor.Transforms;
-using BraleLor.Maths;
 using BraleLor.Raytracer;
 using System.ComponentModel;
 

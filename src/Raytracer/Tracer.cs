@@ -3,7 +3,7 @@ using System.Drawing;
 using System.Collections;
 
 using BraleLor.Transforms;
-using BraleLor.Textures;
+using BraleLor.Materials;
 using BraleLor.Primitives;
 
 namespace BraleLor.Raytracer
@@ -147,10 +147,10 @@ namespace BraleLor.Raytracer
 
 			// calculate ave reflection direction
 			Vector3f normal = S.NormalAtPoint( Point );
-			// rayDir is a copy, so the changes to reflectionDirection below leave ray.Direction
-			// untouched.
+			// rayDir and reflectionDirection are copies, so building the reflection below changes
+			// neither ray.Direction nor rayDir, which the refraction reads.
 			float cosineTheta = - Vector3f.Dot( rayDir, normal );
-			Vector3f reflectionDirection = rayDir;
+			Vector3f reflectionDirection = new Vector3f( rayDir );
 			// This builds the reflection direction as R = D + 2(-D·N)N. The normal is scaled in
 			// place and then divided back afterwards. When cosineTheta is 0, the divide yields NaN
 			// components.

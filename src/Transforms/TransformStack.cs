@@ -68,7 +68,8 @@ namespace BraleLor.Transforms
 		public void RayToObjectSpace( Ray Original, Ray Dest )
 		{
 			// With no transforms, Dest gets fresh copies. Otherwise Dest's existing vectors are
-			// overwritten in place, so they must not be null.
+			// overwritten in place, so they must not be null. The direction is not normalised, so
+			// a distance along Dest is the same distance along the world ray.
 			if( m_transforms.Count <= 0 )
 			{
 				Dest.Start = new Vector3f( Original.Start );
@@ -77,7 +78,7 @@ namespace BraleLor.Transforms
 			else
 			{
 				PointToObjectSpace( Original.Start, Dest.Start );
-				DirectionToObjectSpace( Original.Direction, Dest.Direction );
+				DirectionToObjectSpaceNoNormalize( Original.Direction, Dest.Direction );
 			}
 		}
 		#endregion
