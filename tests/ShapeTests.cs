@@ -29,6 +29,14 @@ namespace BraleLor.Tests
             Assert.Equal(expected, Hit(box, new Vector3f(offset, offset, -10), new Vector3f(0, 0, 1)), 3);
         }
 
+        [Fact]
+        public void ARayFromInsideABoxLeavesThroughTheNearestFace()
+        {
+            Box box = new Box(new Vector3f(0, 0, 0), 3, 3, 3);
+            // It crosses x = 1.5 before the plane y = 1.5.
+            Assert.Equal(1.677f, Hit(box, new Vector3f(0, 0, 0), new Vector3f(1, 0.5f, 0)), 3);
+        }
+
         [Theory]
         // A cylinder whose axis lies along +Z, hit from the side.
         [InlineData(0f, 1f, 0f, 1f, 0f, 1f, 3f, 1f, -5f, 1f, 1.5f, 1f, 0f, 0f, 4f)]
@@ -40,6 +48,12 @@ namespace BraleLor.Tests
         {
             Cone cone = new Cone(new Vector3f(bx, by, bz), baseRadius, new Vector3f(tx, ty, tz), topRadius);
             Assert.Equal(expected, Hit(cone, new Vector3f(sx, sy, sz), new Vector3f(dx, dy, dz)), 3);
+        }
+
+        [Fact]
+        public void AConeMadeFromItsRadiiAndHeightIsThatHigh()
+        {
+            Assert.Equal(9, Hit(new Cone(1, 1, 5), new Vector3f(-10, 3, 0), new Vector3f(1, 0, 0)), 3);
         }
 
         [Fact]

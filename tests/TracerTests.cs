@@ -236,5 +236,23 @@ namespace BraleLor.Tests
                 for (int x = 0; x < 40; x++)
                     Near(expected[x, y], with.GetColorOfRay(with.GetRayFromPixel(x, y)));
         }
+
+        [Fact]
+        public void AClearSolidOfIndexOneShowsTheWallBehindIt()
+        {
+            Plane wall = new Plane(new Vector3f(0, 0, 5), new Vector3f(0, 0, -1));
+            // Rays leave the tilted cylinder through its side and its caps.
+            Cone cylinder = new Cone(new Vector3f(0, -1.5f, 0), 1.5f, new Vector3f(0, 1.5f, 0), 1.5f);
+            cylinder.Material = Colored(1, 0, 0);
+            cylinder.Material.Opacity = 0;
+            cylinder.Material.RefractionIndex = 1;
+            cylinder.Transforms.Push(new Rotate(25, Axis.Y));
+            cylinder.Transforms.Push(new Rotate(15, Axis.X));
+            Scene scene = FlatScene(wall, cylinder);
+            Tracer tracer = Prepare(scene);
+            for (int y = 0; y < 40; y++)
+                for (int x = 0; x < 40; x++)
+                    Near(wall.Material.Color, tracer.GetColorOfRay(tracer.GetRayFromPixel(x, y)));
+        }
     }
 }

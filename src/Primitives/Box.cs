@@ -163,6 +163,8 @@ namespace BraleLor.Primitives
             // Inside is written back onto the caller's ray so the tracer knows the hit is an exit.
             bool inside = IsInsideTranslated(m_tRay.Start);
             ray.Inside = inside;
+            // A ray from inside leaves through the nearest of the exit planes ahead of it.
+            if (inside) { tNear = float.MaxValue; }
 
             // Reset before each test, so a miss or a ray that never crosses a slab leaves no face,
             // and the normal is then zero.
@@ -206,7 +208,7 @@ namespace BraleLor.Primitives
                     // ignored. The exit plane ahead becomes t1 so it can set the face.
                     if (t2 >= 0 && (t1 > t2 || t1 < 0)) { float ta = t1; t1 = t2; t2 = ta; t = LastHit.Right; }
                     else { t = LastHit.Left; }
-                    if (t1 > tNear && t1 >= 0) 
+                    if (t1 < tNear && t1 >= 0) 
                     { 
                         tNear = t1; 
                         m_tLastHit = t; 
@@ -249,7 +251,7 @@ namespace BraleLor.Primitives
                 {
                     if (t2 >= 0 && (t1 > t2 || t1 < 0)) { float ta = t1; t1 = t2; t2 = ta; t = LastHit.Top; }
                     else { t = LastHit.Bottom; }
-                    if (t1 > tNear && t1 >= 0)
+                    if (t1 < tNear && t1 >= 0)
                     {
                         tNear = t1;
                         m_tLastHit = t;
@@ -293,7 +295,7 @@ namespace BraleLor.Primitives
                 {
                     if (t2 >= 0 && (t1 > t2 || t1 < 0)) { float ta = t1; t1 = t2; t2 = ta; t = LastHit.Back; }
                     else { t = LastHit.Front; }
-                    if (t1 > tNear && t1 >= 0)
+                    if (t1 < tNear && t1 >= 0)
                     {
                         tNear = t1;
                         m_tLastHit = t;

@@ -189,9 +189,9 @@ namespace BraleLor.Primitives
         /// <param name="Height">Height of cone (from position of base)</param>
         public Cone(float BaseRadius, float TopRadius, float Height)
         {
-            // top and base arbitrary--same as default constructor
+            // base at the origin, top Height above it
             m_base = new Vector3f(0, 0, 0);
-            m_top = new Vector3f(0, 1, 0);
+            m_top = new Vector3f(0, Height, 0);
 
             m_baseRadius = BaseRadius;
             m_topRadius = TopRadius;

@@ -277,6 +277,13 @@ namespace BraleLor.Raytracer
 						indexTo = S.Material.RefractionIndex;
 
 					float cosI = Vector3f.Dot( normal, rayDir );
+					// The formula below wants the normal facing the incoming ray. A ray leaving a
+					// solid meets the outward normal on its own side, so that one is turned round.
+					if( cosI > 0.0f )
+					{
+						normal.Multiply( -1.0f );
+						cosI = -cosI;
+					}
 					// If (n1/n2)²(1 - cos²) is greater than 1, Math.Sqrt returns NaN and the
 					// refracted direction becomes NaN. No total internal reflection branch exists.
 					float refTerm =
