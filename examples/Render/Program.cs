@@ -51,8 +51,16 @@ namespace Render
 			settings.AspectRatio = settings.ImageWidth / (float)settings.ImageHeight;
 			settings.AntiAlias = antiAlias;
 
-			using(Bitmap bitmap = Render(scene,settings))
-				bitmap.Save(output,ImageFormat.Png);
+			try
+			{
+				using(Bitmap bitmap = Render(scene,settings))
+					bitmap.Save(output,ImageFormat.Png);
+			}
+			catch(BadlyFormedObjectException e)
+			{
+				Console.Error.WriteLine(e.Message);
+				return 1;
+			}
 			Console.WriteLine("{0}: {1} x {2}, {3} pixels, {4} rays traced in {5:F2} s, {6:F0} rays per second",
 				output,settings.ImageWidth,settings.ImageHeight,Stats.NumberOfPixels,Stats.NumberOfRaysTraced,
 				Stats.ElapsedTime.TotalSeconds,Stats.RaysPerSecond);
