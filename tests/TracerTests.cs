@@ -254,5 +254,17 @@ namespace BraleLor.Tests
                 for (int x = 0; x < 40; x++)
                     Near(wall.Material.Color, tracer.GetColorOfRay(tracer.GetRayFromPixel(x, y)));
         }
+
+        [Fact]
+        public void AClearPlaneSeenFromBehindKeepsItsNormal()
+        {
+            Plane plane = new Plane(new Vector3f(0, 0, 0), new Vector3f(0, 0, 1));
+            plane.Material.Opacity = 0.5f;
+            plane.Material.RefractionIndex = 1;
+            Scene scene = FlatScene(plane);
+            Tracer tracer = Prepare(scene);
+            Look(tracer, scene, new Vector3f(0, 0, -10), new Vector3f(1, 1, 0));
+            Assert.Equal(1, plane.NormalAtPoint(new Vector3f(0, 0, 0)).Z);
+        }
     }
 }

@@ -278,10 +278,11 @@ namespace BraleLor.Raytracer
 
 					float cosI = Vector3f.Dot( normal, rayDir );
 					// The formula below wants the normal facing the incoming ray. A ray leaving a
-					// solid meets the outward normal on its own side, so that one is turned round.
+					// solid meets the outward normal on its own side, so that one is turned round,
+					// in a new vector: a plane or polygon hands out its own stored normal.
 					if( cosI > 0.0f )
 					{
-						normal.Multiply( -1.0f );
+						normal = -normal;
 						cosI = -cosI;
 					}
 					// If (n1/n2)²(1 - cos²) is greater than 1, Math.Sqrt returns NaN and the
