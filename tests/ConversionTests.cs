@@ -1,11 +1,14 @@
 using System;
 using System.ComponentModel;
+using System.Threading.Tasks;
+using BraleLor.Transforms;
 using Xunit;
 
 namespace BraleLor.Tests
 {
     /// <summary>
-    /// What a user types into a property grid for a vector, and the colours the textures build.
+    /// What a user types into a property grid for a vector or an angle, and the colours the textures
+    /// build.
     /// </summary>
     public class ConversionTests
     {
@@ -29,6 +32,19 @@ namespace BraleLor.Tests
             TypeConverter converter = TypeDescriptor.GetConverter(typeof(Vector3f));
             ArgumentException error = Assert.Throws<ArgumentException>(() => converter.ConvertFromString("1 2 x"));
             Assert.Contains("1 2 x", error.Message);
+        }
+
+        [Fact]
+        public async Task AnAngleOfAnySizeIsWrappedIntoOneTurn()
+        {
+            Rotate rotate = new Rotate();
+            // 1e10 degrees is 27777777 turns and 280 degrees; a turn less at a time never gets there.
+            Task set = Task.Run(() => rotate.Degrees = 1e10f);
+            Assert.Same(set, await Task.WhenAny(set, Task.Delay(5000)));
+            Assert.Equal(280, rotate.Degrees);
+            set = Task.Run(() => rotate.Radians = -1e10f);
+            Assert.Same(set, await Task.WhenAny(set, Task.Delay(5000)));
+            Assert.InRange(rotate.Radians, 0, 2 * (float)Math.PI);
         }
 
         [Theory]

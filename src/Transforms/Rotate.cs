@@ -78,16 +78,15 @@ namespace BraleLor.Transforms
 		public float Radians
 		{
 			get { return m_radians; }
-			// Wraps the angle into [0, 2π) and then keeps degrees in sync. A NaN or infinite value
-			// would keep the loops running forever.
+			// Wraps the angle into [0, 2π) and then keeps degrees in sync. The remainder takes any
+			// size of angle in one step; an infinite one gives NaN.
 			set
 			{
 				m_radians = value;
 
 				// yes this is "more correct", however it looks really dumb in the
 				// property grid when it goes more than 360.0 or less than 0.0
-				while( m_radians >= PI2 )
-					m_radians -= PI2;
+				m_radians %= PI2;
 				while( m_radians < 0 )
 					m_radians += PI2;
 
@@ -108,8 +107,7 @@ namespace BraleLor.Transforms
 				// radians.
 				m_degrees = value;
 
-				while( m_degrees >= 360.0f )
-					m_degrees -= 360.0f;
+				m_degrees %= 360.0f;
 				while( m_degrees < 0 )
 					m_degrees += 360.0f;
 
