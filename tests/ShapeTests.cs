@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
 using BraleLor.Primitives;
 using BraleLor.Raytracer;
 using BraleLor.Transforms;
@@ -85,6 +86,33 @@ namespace BraleLor.Tests
             Assert.Equal(2, mesh.NumPolygons);
             Assert.Equal(5, Hit(mesh, new Vector3f(0.5f, -0.2f, 0), new Vector3f(0, 0, 1)), 4);
             Assert.Equal(-1, Hit(mesh, new Vector3f(1.5f, 0.5f, 0), new Vector3f(0, 0, 1)));
+        }
+
+        [Fact]
+        public void AMeshKeepsWhatItHasWhenItsFileIsMalformed()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllText(file, "4 2\n-1 -1 0\n1 -1 0\n1 1 0\n-1 1 0\n3 3 2 1\n3 4 3 1\n");
+            PolygonMesh mesh = new PolygonMesh();
+            mesh.Name = "Pyramid";
+            mesh.OriginalFilename = file;
+            // Saved with the scene, it is read again from its file when next rendered.
+            MemoryStream saved = new MemoryStream();
+            new BinaryFormatter().Serialize(saved, mesh);
+
+            string malformed = Path.GetTempFileName();
+            File.WriteAllText(malformed, "4 2\n-1 -1 0\n1 -1 0\n1 1 0\n-1 1 0\n3 3 2 1\n3 4 x 1\n");
+            mesh.OriginalFilename = malformed;
+            Assert.Equal(file, mesh.OriginalFilename);
+            Assert.Equal(5, Hit(mesh, new Vector3f(0.5f, -0.2f, -5), new Vector3f(0, 0, 1)), 4);
+
+            File.Copy(malformed, file, true);
+            saved.Position = 0;
+            PolygonMesh reloaded = (PolygonMesh)new BinaryFormatter().Deserialize(saved);
+            Exception error = Assert.Throws<BadlyFormedObjectException>(() => reloaded.DoPreRenderCalculations());
+            Assert.Contains("Pyramid", error.Message);
+            File.Delete(file);
+            File.Delete(malformed);
         }
 
         [Fact]

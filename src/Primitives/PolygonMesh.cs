@@ -22,7 +22,7 @@ namespace BraleLor.Primitives
         public string OriginalFilename
         {
             // The setter loads immediately and ignores the returned success flag. After a failed
-            // load the old filename remains.
+            // load the old filename and mesh remain.
             get { return m_originalFilename; }
             set { LoadFromFile(value); }
         }
@@ -87,41 +87,41 @@ namespace BraleLor.Primitives
                 return false;
             
             StreamReader reader = new StreamReader(filestream);
-            string line = reader.ReadLine();
-
-            // separate on spaces or tabs
-            string[] strs = line.Split(' ', '\t');
-            // Split yields empty entries for repeated spaces or tabs, so these are removed before
-            // indexing.
-            strs = RemoveEmpty(strs);
-
-
-            // default values
-            int numVerts = 0;
-            int numPolys = 0;
-            
-            // accounts for legacy format
-            if (strs.Length == 2)
-            {
-                numVerts = int.Parse(strs[0]);
-                numPolys = int.Parse(strs[1]);
-            }
-            else if (strs.Length == 3)
-            {
-                numVerts = int.Parse(strs[1]);
-                numPolys = int.Parse(strs[2]);
-            }
-            else
-            {
-                reader.Close();
-                return false;
-            }
-
             try
             {
+                string line = reader.ReadLine();
+
+                // separate on spaces or tabs
+                string[] strs = line.Split(' ', '\t');
+                // Split yields empty entries for repeated spaces or tabs, so these are removed before
+                // indexing.
+                strs = RemoveEmpty(strs);
+
+
+                // default values
+                int numVerts = 0;
+                int numPolys = 0;
+            
+                // accounts for legacy format
+                if (strs.Length == 2)
+                {
+                    numVerts = int.Parse(strs[0]);
+                    numPolys = int.Parse(strs[1]);
+                }
+                else if (strs.Length == 3)
+                {
+                    numVerts = int.Parse(strs[1]);
+                    numPolys = int.Parse(strs[2]);
+                }
+                else
+                {
+                    return false;
+                }
+
                 // Each following line gives x y z for one vertex. A parse error or short line is
-                // caught below and returns false, leaving partly filled arrays.
-                m_vertices = new Vector3f[numVerts];
+                // caught below and returns false. The mesh is read into new arrays, so it keeps
+                // what it had until the whole file has parsed.
+                Vector3f[] vertices = new Vector3f[numVerts];
                 Vector3f vertex;
                 int i;
                 for (i = 0; i < numVerts; i++)
@@ -135,9 +135,9 @@ namespace BraleLor.Primitives
                     vertex.Y = float.Parse(strs[1]);
                     vertex.Z = float.Parse(strs[2]);
 
-                    m_vertices[i] = vertex;
+                    vertices[i] = vertex;
                 }
-                m_polygons = new Polygon[numPolys];
+                Polygon[] polygons = new Polygon[numPolys];
 
                 int numPolyVerts;
                 Vector3f[] polygonVertices;
@@ -160,15 +160,17 @@ namespace BraleLor.Primitives
                     {
                         // Converts from 1-based indices. The polygons share these vertex objects
                         // rather than copies.
-                        polygonVertices[j] = m_vertices[int.Parse(strs[index]) - 1];
+                        polygonVertices[j] = vertices[int.Parse(strs[index]) - 1];
                     }
 
                     polygon = new Polygon(polygonVertices);
 
-                    m_polygons[i] = polygon;
+                    polygons[i] = polygon;
                 }
 
-                // The filename is recorded only after a complete parse.
+                // The mesh and its filename are recorded only after a complete parse.
+                m_vertices = vertices;
+                m_polygons = polygons;
                 m_originalFilename = filename;
                 m_loaded = true;
 
@@ -227,8 +229,10 @@ namespace BraleLor.Primitives
                 throw new BadlyFormedObjectException(m_name, "There is no file associated with this mesh");
             }
 
-            if (!m_loaded)
-                LoadFromFile(m_originalFilename);
+            if (!m_loaded && !LoadFromFile(m_originalFilename))
+            {
+                throw new BadlyFormedObjectException(m_name, "The mesh file could not be read");
+            }
 
             // DistanceToHit and NormalAtPoint map through the mesh's own stack.
             m_transformStack.CalculateComposite();
