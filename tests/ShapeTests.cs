@@ -89,6 +89,30 @@ namespace BraleLor.Tests
         }
 
         [Fact]
+        public void AFlatPolygonRendersWhateverItsOutline()
+        {
+            // An L: its turn at the reflex corner (1, 1) goes the other way.
+            Polygon l = new Polygon(new Vector3f[] { new Vector3f(0, 0, 0), new Vector3f(2, 0, 0),
+                new Vector3f(2, 1, 0), new Vector3f(1, 1, 0), new Vector3f(1, 2, 0), new Vector3f(0, 2, 0) });
+            Assert.Equal(5, Hit(l, new Vector3f(0.5f, 1.5f, -5), new Vector3f(0, 0, 1)), 4);
+            // The notch between the arms is not part of it.
+            Assert.Equal(-1, l.DistanceToHit(new Ray(new Vector3f(1.5f, 1.2f, -5), new Vector3f(0, 0, 1))));
+
+            // A pentagon on a tilted plane, whose vertex triples differ only by rounding.
+            Vector3f[] pentagon = new Vector3f[5];
+            for (int i = 0; i < 5; i++)
+            {
+                double turn = i * 2 * Math.PI / 5;
+                pentagon[i] = new Vector3f((float)Math.Cos(turn), (float)(Math.Sin(turn) * Math.Cos(0.7)), (float)(Math.Sin(turn) * Math.Sin(0.7)));
+            }
+            Assert.True(new Polygon(pentagon).IsPlanar);
+
+            Polygon bent = new Polygon(new Vector3f[] {
+                new Vector3f(0, 0, 0), new Vector3f(1, 0, 0), new Vector3f(1, 1, 0), new Vector3f(0, 1, 0.01f) });
+            Assert.Throws<BadlyFormedObjectException>(() => bent.DoPreRenderCalculations());
+        }
+
+        [Fact]
         public void AMeshKeepsWhatItHasWhenItsFileIsMalformed()
         {
             string file = Path.GetTempFileName();

@@ -64,12 +64,13 @@ namespace BraleLor.Primitives
                     return true;
 
                 Vector3f normal = Vector3f.Normal(m_vertices[0], m_vertices[1], m_vertices[2]);
-                // Compares the normals of consecutive vertex triples for exact float equality, so
-                // even rounding differences count as non-planar.
+                // The normals of consecutive vertex triples must lie along the same line. Either
+                // direction will do, since a concave polygon turns the other way at a reflex
+                // vertex, and a difference below Epsilon is rounding.
                 for (int i = 1; i < m_vertices.Length - 2; i++)
                 {
                     Vector3f newNormal = Vector3f.Normal(m_vertices[i], m_vertices[i + 1], m_vertices[i + 2]);
-                    if (newNormal.X != normal.X || newNormal.Y != normal.Y || newNormal.Z != normal.Z)
+                    if (Math.Abs(Vector3f.Dot(newNormal, normal)) < 1 - Tracer.Epsilon)
                         return false;
                 }
 
@@ -280,8 +281,9 @@ namespace BraleLor.Primitives
         /// <returns>Whether the point lies inside or on the polygon</returns>
         private bool PointIsInPolygon(Vector3f point)
         {
-            // Winding-angle test: the angles subtended at the point by each edge add up to about
-            // 2π when the point is inside, and to much less when it is outside.
+            // Winding-angle test: the angles subtended at the point by each edge, signed by their
+            // turn about the normal, add up to about ±2π when the point is inside, and cancel out
+            // when it is outside, also in the notch of a concave polygon.
             double angle = 0;
             Vector3f v0 = m_vertices[0];
             // The vertices are shifted in place to be relative to the point, then shifted back by
@@ -297,7 +299,8 @@ namespace BraleLor.Primitives
 				// get vectors used for angle subtended - shift points to 
 				// satisfy the requirements in the Vector3f Angle method
                 vEnd.Subtract(point);
-				angle += Vector3f.AngleRadians(v0, vEnd);
+				float turn = Vector3f.AngleRadians(v0, vEnd);
+				angle += Vector3f.Dot(Vector3f.Normal(new Vector3f(), v0, vEnd), m_normal) < 0 ? -turn : turn;
                 v0.Add(point);
 
                 // make next vector start point of last vector
@@ -306,8 +309,9 @@ namespace BraleLor.Primitives
             // Restores the final vertex, whose shift the loop does not undo.
             vEnd.Add(point);
 
-			// If the 2PI reset the point to the start point
-			if(angle >= m_maxAngle) 
+			// The sum is -2π where the normal, taken from the first three vertices, points against
+			// the winding, as it does at a reflex second vertex.
+			if(Math.Abs(angle) >= m_maxAngle) 
                 return true;
             else 
                 return false;
