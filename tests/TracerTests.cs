@@ -256,6 +256,23 @@ namespace BraleLor.Tests
         }
 
         [Fact]
+        public void AGlassPlaneBendsTheRayTowardsItsNormal()
+        {
+            Plane glass = new Plane(new Vector3f(0, 0, 0), new Vector3f(0, 1, 0));
+            glass.Material.Opacity = 0;
+            glass.Material.RefractionIndex = 1.5f;
+            Plane floor = new Plane(new Vector3f(0, -5, 0), new Vector3f(0, 1, 0));
+            floor.Material = Colored(0, 1, 0);
+            Plane wall = new Plane(new Vector3f(14, 0, 0), new Vector3f(-1, 0, 0));
+            wall.Material = Colored(1, 0, 0);
+            Scene scene = FlatScene(glass, floor, wall);
+            Tracer tracer = Prepare(scene);
+            // At 45 degrees in, 28 out: the ray meets the floor at x = 12.7, short of the wall it
+            // would reach if it went on straight.
+            Near(floor.Material.Color, Look(tracer, scene, new Vector3f(0, 10, 0), new Vector3f(10, 0, 0)));
+        }
+
+        [Fact]
         public void AClearPlaneSeenFromBehindKeepsItsNormal()
         {
             Plane plane = new Plane(new Vector3f(0, 0, 0), new Vector3f(0, 0, 1));
