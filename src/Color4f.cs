@@ -283,7 +283,7 @@ namespace BraleLor
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode ();
+			return ( Red.GetHashCode() * 31 + Green.GetHashCode() ) * 31 + Blue.GetHashCode();
 		}
 
 		public override string ToString()
