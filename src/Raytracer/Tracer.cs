@@ -182,17 +182,16 @@ namespace BraleLor.Raytracer
 				}
 			}
 
-			// octet vector to light
+			// the surface's own colour: ambient plus each light
 			Color4f objColor = new Color4f();
 			if( ! myInside )
 			{
 				if( material.SolidTexture != null )
 				{
-					Color4f tempColor = material.SolidTexture.GetColorAtPoint(
+					objColor.Add( material.SolidTexture.GetColorAtPoint(
 						Point,
 						S.BoundBox,
-						material.Color );
-					objColor.Add( tempColor );
+						material.Color ) );
 				}
 				else
 				{
@@ -264,8 +263,6 @@ namespace BraleLor.Raytracer
 			{
 				if( level < m_traceLevels )
 				{
-					Color4f transColor = new Color4f( 0.0f, 0.0f, 0.0f );
-
 					// index of refraction of the medium we are passing through
 					float indexFrom = ray.RefractionIndex;
 					float indexTo = 1.0f;
@@ -313,13 +310,11 @@ namespace BraleLor.Raytracer
 						transparentRay.RefractionIndex = indexFrom;
 					else
 						transparentRay.RefractionIndex = indexTo;
-					Color4f color = GetColorOfRay( transparentRay, level + 1 );
-					if( color == null )
+					Color4f transColor = GetColorOfRay( transparentRay, level + 1 );
+					if( transColor == null )
 					{
-						color = (Color4f)m_scene.BackgroundColor.Clone();
+						transColor = (Color4f)m_scene.BackgroundColor.Clone();
 					}
-
-					transColor = color;
 
 					// Apply the color modulation of the refraction
 					if( ! myInside )
@@ -348,9 +343,9 @@ namespace BraleLor.Raytracer
 			for( int i = 0; i < shapes.Count; ++ i ) 
 			{
 			
-				Shape object1 = (Shape)shapes[i];
+				Shape S = (Shape)shapes[i];
                 
-				float dist = object1.DistanceToHit( ray );
+				float dist = S.DistanceToHit( ray );
                 
 				if( dist >= 0.0f && dist < Distance  )
 					return true;
@@ -381,11 +376,10 @@ namespace BraleLor.Raytracer
 				{
 					if( S.Material.Opacity >= 1.0f )
 						// if object is totally opaque, don't light it
-						return (Color4f)Color.Black;
+						return Color.Black;
 					else
 					{
-						Color4f temp = S.Material.Color;
-						color.Multiply( temp );
+						color.Multiply( S.Material.Color );
 
 						color.Multiply( ( 1.0f - S.Material.Opacity ) );
 					}
@@ -398,13 +392,13 @@ namespace BraleLor.Raytracer
 		public Ray GetRayFromPixel( int X, int Y )
 		{
 			// Compute the raw ray direction without regarding camera position/orientation
-			float tanfov = m_scene.Camera.FieldOfViewRadians;
+			float fov = m_scene.Camera.FieldOfViewRadians;
 			// Maps the pixel to the range [-0.5, 0.5). The Y axis is flipped so that row 0 is at
 			// the top. X is stretched by the aspect ratio.
 			float xcord = ( (float)X / (float)m_settings.ImageWidth) - 0.5f;
 			float ycord = (-( (float)Y / (float)m_settings.ImageHeight) + 0.5f );
-			float xvect = (float)Math.Tan( xcord * tanfov * m_settings.AspectRatio );
-			float yvect = (float)Math.Tan( ycord * tanfov );
+			float xvect = (float)Math.Tan( xcord * fov * m_settings.AspectRatio );
+			float yvect = (float)Math.Tan( ycord * fov );
 			
 			Vector3f direction = new Vector3f( xvect, yvect, 1.0f );
 			direction.Normalize();
@@ -437,14 +431,14 @@ namespace BraleLor.Raytracer
 		public Ray GetRayFromPixelAA( int X, int Y, int subX, int subY )
 		{
 			// Compute the first part, minus rotation and translation
-			float tanfov = m_scene.Camera.FieldOfViewRadians;
+			float fov = m_scene.Camera.FieldOfViewRadians;
 			// Sub-pixel (subX, subY) of pixel (X, Y) maps to a cell on the finer grid. For
 			// example, with a root of 2, pixel 3 sub 1 is column 7 of the anti-aliased width. subX
 			// and subY should be below m_subPixelsSqrt.
 			float xcord = ( (float)(X * m_subPixelsSqrt + subX) / (float)m_widthAA) - 0.5f;
 			float ycord = (-( (float)(Y * m_subPixelsSqrt + subY ) / (float)m_heightAA) + 0.5f );
-			float xvect = (float)Math.Tan( xcord * tanfov * m_settings.AspectRatio );
-			float yvect = (float)Math.Tan( ycord * tanfov );
+			float xvect = (float)Math.Tan( xcord * fov * m_settings.AspectRatio );
+			float yvect = (float)Math.Tan( ycord * fov );
 			
 			Vector3f direction = new Vector3f( xvect, yvect, 1.0f );
 			direction.Normalize();
