@@ -291,19 +291,19 @@ namespace BraleLor.Primitives
             }
 
             // calc angle between this and the z axis
-            float angle = m_axis.Z;
+            float cosAngle = m_axis.Z;
             Vector3f rotAxis;
             // Along ±Z the axis (-Y, X, 0) would be zero, so X is used instead; rounding can also
             // push Z just past ±1, where Acos would return NaN, so it is clamped.
-            if (Math.Abs(angle) >= 1)
+            if (Math.Abs(cosAngle) >= 1)
             {
                 rotAxis = new Vector3f(1, 0, 0);
-                angle = (angle < 0) ? -1 : 1;
+                cosAngle = (cosAngle < 0) ? -1 : 1;
             }
             else
                 rotAxis = new Vector3f(-m_axis.Y, m_axis.X, 0);
 
-            Transform rotation = Transform.ComputeAxisRotationTransform(rotAxis, (float)Math.Acos(angle));
+            Transform rotation = Transform.ComputeAxisRotationTransform(rotAxis, (float)Math.Acos(cosAngle));
 
             // final xform
             // (translate(scale(axisrotate(vector))))
@@ -366,12 +366,12 @@ namespace BraleLor.Primitives
             // and can only hit the caps.
             float len = m_tRay.Direction.X * m_tRay.Direction.X + m_tRay.Direction.Y * m_tRay.Direction.Y;
 
-            float tList;
+            float tSide;
             float tCap;
             
             float b, a, c, cdx, relH;
             
-            tList = tCap = -1;
+            tSide = tCap = -1;
 
             if (m_isCylinder)
             {
@@ -398,7 +398,7 @@ namespace BraleLor.Primitives
                         if (cdx > Tracer.Epsilon && relH >= 0 && relH <= 1)
                         {
                             m_lastHit = LastHitType.Side;
-                            tList = cdx/magnitude;
+                            tSide = cdx/magnitude;
                         }
 
                         cdx = (-b - c) / len;
@@ -407,10 +407,10 @@ namespace BraleLor.Primitives
                         if (cdx > Tracer.Epsilon && relH >= 0 && relH <= 1)
                         {
                             m_lastHit = LastHitType.Side;
-                            float x = cdx / magnitude;
+                            float t = cdx / magnitude;
                             // Keeps the nearer of the two accepted roots.
-                            if (tList < 0 || (x < tList && x >= 0))
-                                tList = x;
+                            if (tSide < 0 || (t < tSide && t >= 0))
+                                tSide = t;
                         }
                     }
                 }
@@ -439,7 +439,7 @@ namespace BraleLor.Primitives
                         if (cdx > Tracer.Epsilon && relH >= m_dist && relH <= 1)
                         {
                             m_lastHit = LastHitType.Side;
-                            tList = cdx/magnitude;
+                            tSide = cdx/magnitude;
                         }
                     }
                 }
@@ -456,7 +456,7 @@ namespace BraleLor.Primitives
                         if (cdx > Tracer.Epsilon && relH >= m_dist && relH <= 1)
                         {
                             m_lastHit = LastHitType.Side;
-                            tList = cdx / magnitude;                            
+                            tSide = cdx / magnitude;                            
                         }
 
                         cdx = (-b + c) / len;
@@ -468,9 +468,9 @@ namespace BraleLor.Primitives
                         if (cdx > Tracer.Epsilon && relH >= m_dist && relH <= 1)
                         {
                             m_lastHit = LastHitType.Side;
-                            float r = cdx / magnitude;
-                            if (tList < 0 || (r >= 0 && r < tList))
-                                tList = r;
+                            float t = cdx / magnitude;
+                            if (tSide < 0 || (t >= 0 && t < tSide))
+                                tSide = t;
                         }
                     }
                 }
@@ -506,22 +506,22 @@ namespace BraleLor.Primitives
                 // base cap hit, we know top_cap_hit is the new closest cap contact
                 if (x * x + y * y <= (m_isCylinder ? 1 : m_dist * m_dist) && cdx > Tracer.Epsilon)
                 {
-                    float i = cdx / magnitude;
-                    if((i >= 0 && i < tCap) || tCap < 0)
+                    float t = cdx / magnitude;
+                    if((t >= 0 && t < tCap) || tCap < 0)
                     {
-                        tCap = i;
+                        tCap = t;
                         m_lastHit = LastHitType.Top;
                     }
                 }
 
                 // At this point, we know either the cone or one of its caps was hit--or none were
-                if (tList < 0 || (((tCap >= 0) && (tCap <= tList))))
+                if (tSide < 0 || (((tCap >= 0) && (tCap <= tSide))))
                     return tCap;
             }
             // Otherwise the side result is returned, which may be -1. m_lastHit is forced to Side
             // even on a miss.
             m_lastHit = LastHitType.Side;
-            return tList;
+            return tSide;
         }
 
         /// <summary>
