@@ -133,11 +133,11 @@ namespace BraleLor.Primitives
             Scale s = new Scale(m_width, m_height, m_depth);
             Translate t = new Translate(m_position);
             // This offset of minus half the size centres the box on Position.
-            Translate O = new Translate(new Vector3f(-m_width/2, -m_height/2, -m_depth/2));
+            Translate offset = new Translate(new Vector3f(-m_width/2, -m_height/2, -m_depth/2));
             // The user's stack is cloned, so the added steps never build up across repeated
             // renders.
             m_tTransformStack = (TransformStack)m_transformStack.Clone();
-            m_tTransformStack.Add(O);
+            m_tTransformStack.Add(offset);
             m_tTransformStack.Add(s);
             m_tTransformStack.Push(t);
             m_tTransformStack.CalculateComposite();

@@ -130,7 +130,6 @@ namespace BraleLor.Primitives
             m_radiusSquared = m_radius * m_radius;
 
             m_tTransformStack = (TransformStack)m_transformStack.Clone();
-            Scale scale = new Scale(m_radius, m_radius, m_radius);
             Translate translate = new Translate(m_position);
             // Only a translation is pushed, so local units equal world units relative to the
             // shape's own stack. That is why the hit test uses the real radius.
