@@ -102,9 +102,7 @@ namespace BraleLor
 		}
 		public static implicit operator Color4f(Color Color)
 		{
-			Color4f TheColor = new Color4f();
-			TheColor.SysColor = Color;
-			return TheColor;
+			return new Color4f(Color);
 		}
 		public static implicit operator Color(Color4f Color)
 		{
@@ -238,9 +236,9 @@ namespace BraleLor
 			set 
 			{
 				// Byte channels map to 0..1, so 255 becomes 1.0 and 128 becomes about 0.502.
-				Red = (float)value.R/255.0f;
-				Green = (float)value.G/255.0f;
-				Blue = (float)value.B/255.0f;
+				Red = value.R/255.0f;
+				Green = value.G/255.0f;
+				Blue = value.B/255.0f;
 			}
 		}
 		[Category("Color")]
@@ -249,23 +247,23 @@ namespace BraleLor
 		{
 			// Truncates like SysColor but without clamping first. Here the byte cast of an
 			// out-of-range value is not held to 0..255.
-			get {return (byte)(float)(Red*255);}
+			get {return (byte)(Red*255);}
 			// The setter clamps, so 300 is stored as 1.0 and -5 as 0.0.
-			set {Red = (float)value/255.0f; Clamp();}
+			set {Red = value/255.0f; Clamp();}
 		}
 		[Category("Color")]
 		[Description("Byte-representation of green amount")]
 		public int G
 		{
-			get {return (byte)(float)(Green*255);}
-			set {Green = (float)value/255.0f; Clamp();}
+			get {return (byte)(Green*255);}
+			set {Green = value/255.0f; Clamp();}
 		}
 		[Category("Color")]
 		[Description("Byte-representation of blue amount")]
 		public int B
 		{
-			get {return (byte)(float)(Blue*255);}
-			set {Blue = (float)value/255.0f; Clamp();}
+			get {return (byte)(Blue*255);}
+			set {Blue = value/255.0f; Clamp();}
 		}
 
 		public float Red,Green,Blue;
@@ -297,8 +295,7 @@ namespace BraleLor
 		{
 			// A new instance with the same components; components are value types, so the copy
 			// shares nothing.
-			Color4f c = new Color4f(Red,Green,Blue);
-			return c;
+			return new Color4f(Red,Green,Blue);
 		}
 
 		#endregion

@@ -77,11 +77,7 @@ namespace BraleLor.Materials
 				newBrightness = 1.0f;
 
 			// Maintain hue of object
-			float h = objectColor.Hue;
-			
-			Color4f col = Color4f.FromHSB(h, this.m_saturation, newBrightness);
-			
-			return col;
+			return Color4f.FromHSB(objectColor.Hue, this.m_saturation, newBrightness);
 		}
 	}
 }

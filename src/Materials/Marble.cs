@@ -120,11 +120,7 @@ namespace BraleLor.Materials
 				newBrightness = 1.0f;
 
 			// Maintain hue of object
-			float h = objectColor.Hue;
-			float s = (float)1.0;
-			Color4f col = Color4f.FromHSB(h, s, newBrightness);
-			
-			return col;
+			return Color4f.FromHSB(objectColor.Hue, 1.0f, newBrightness);
 		}
 	}
 }
