@@ -33,7 +33,7 @@ namespace BraleLor.Transforms
 		public Rotate( float Degree )
 		{
 			m_degrees = Degree;
-			m_radians = m_degrees * 2.0f * (float)System.Math.PI / 360.0f ;
+			m_radians = m_degrees * PI2 / 360.0f ;
 			m_axis = Axis.Z;
 			ComputeMatrix();
 		}
@@ -45,7 +45,7 @@ namespace BraleLor.Transforms
 		{
 			m_axis = Axis;
 			m_degrees = Degree;
-			m_radians = m_degrees * 2.0f * (float)System.Math.PI / 360.0f ;
+			m_radians = m_degrees * PI2 / 360.0f ;
 			ComputeMatrix();
 		}
 
@@ -111,7 +111,7 @@ namespace BraleLor.Transforms
 				while( m_degrees < 0 )
 					m_degrees += 360.0f;
 
-				m_radians = m_degrees * 2.0f * (float)System.Math.PI / 360.0f ;
+				m_radians = m_degrees * PI2 / 360.0f ;
 				ComputeMatrix();
 			}
 		}
